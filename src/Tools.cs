@@ -1,4 +1,3 @@
-using System.Windows;
 using System;
 using Tekla.Structures.Model;
 using Tekla.Structures.Dialog;
