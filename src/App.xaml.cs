@@ -26,9 +26,10 @@ namespace Multi_converter
             catch
             {
                 // The mutex is kept in a static field so it stays alive for the process lifetime
-                // and keeps later launches out.
-                usingMyMutex = new System.Threading.Mutex(true, "Multi_converter");
-                return true;
+                // and keeps later launches out. A launch that lost the race to create it does not
+                // own it and reports a second instance.
+                usingMyMutex = new System.Threading.Mutex(true, "Multi_converter", out bool createdNew);
+                return createdNew;
             }
             return false;
         }
@@ -46,9 +47,9 @@ namespace Multi_converter
             // On vérifie que le plugin n'est pas déjà lancé
             if (!OnlyOneInstanceIsRunning())
             {
-                // Shutdown only queues the exit; execution continues, so the connection check
-                // below still runs.
+                // Shutdown only queues the exit, so the start stops here.
                 Shutdown();
+                return;
             }
 
             // On vérifie que la connexion à Tekla est possible

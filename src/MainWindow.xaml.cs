@@ -1140,17 +1140,17 @@ namespace Multi_converter
                 // Names start with the object ID, so files in this mode do not collide with one
                 // another.
                 string file = p.Identifier.ID.ToString();
-                if (this.Dispatcher.Invoke(() => chkNamePart.IsChecked == true))
+                if (p is Part && this.Dispatcher.Invoke(() => chkNamePart.IsChecked == true))
                 {
                     if (file != string.Empty) file += "_";
                     file += ((Part)p).Name;
                 }
-                if (this.Dispatcher.Invoke(() => chkNameProfil.IsChecked == true))
+                if (p is Part && this.Dispatcher.Invoke(() => chkNameProfil.IsChecked == true))
                 {
                     if (file != string.Empty) file += "_";
                     file += ((Part)p).Profile.ProfileString;
                 }
-                if (this.Dispatcher.Invoke(() => chkNumbering.IsChecked == true))
+                if (p is Part && this.Dispatcher.Invoke(() => chkNumbering.IsChecked == true))
                 {
                     if (file != string.Empty) file += "_";
                     file += Addon.GetSafeString(((Part)p).GetPartMark());
@@ -1270,8 +1270,8 @@ namespace Multi_converter
                         // that are skipped.
                         this.Dispatcher.Invoke(() => progressBar.Maximum = PhaseCollection.Count);
                         progressBar.Dispatcher.Invoke(DispatcherPriority.Send, (ThreadStart)(() => { progressBar.Value += 1; }));
-                        // An error in one phase is swallowed and the next phase runs. Nothing is
-                        // added to the failure list for it.
+                        // An error in one phase adds its name to the failure list, and the next
+                        // phase runs.
                         try
                         {
                             fileName = modelName;
@@ -1310,7 +1310,7 @@ namespace Multi_converter
                                     if (fileFormat != ".ifc" && fileFormat != ".dgn" && fileFormat != ".dwg" && fileFormat != ".dxf" && fileFormat != ".skp") Convert();
                             }
                         }
-                        catch { }
+                        catch { ErrorConversionFiles.Add(fileName); }
                     }
                 }
             }
@@ -1363,7 +1363,6 @@ namespace Multi_converter
                 if (p is BoltGroup || p is BaseWeld)
                 {
                     if (this.Dispatcher.Invoke(() => (chkBolts.IsChecked == true && chkBolts.IsVisible == true) || (chkWelds.IsChecked == true && chkWelds.IsVisible == true))) orderByXCoordinatesList.Add(p);
-                    else orderByXCoordinatesList.Add(p);
                 }
                 else orderByXCoordinatesList.Add(p);
             }
@@ -1371,9 +1370,9 @@ namespace Multi_converter
             // another along X. The coordinate system is fetched from the model at every key
             // evaluation.
             orderByXCoordinatesList = orderByXCoordinatesList.OrderBy(p => p.GetCoordinateSystem().Origin.X).ThenBy(p => p.GetCoordinateSystem().Origin.Y).ThenBy(p => p.GetCoordinateSystem().Origin.Z).ToList();
-            // Empty, non-numeric or out-of-range text in the chunk box falls back to 500 objects
-            // per file.
-            bool result = int.TryParse(inputString, out int number); if (!result) number = 500;
+            // Empty, non-numeric, zero or out-of-range text in the chunk box falls back to 500
+            // objects per file.
+            bool result = int.TryParse(inputString, out int number); if (!result || number < 1) number = 500;
 
             List<List<ModelObject>> listOfLists = Split(orderByXCoordinatesList, number);
 
@@ -1403,8 +1402,8 @@ namespace Multi_converter
                         partMarkWarning = true;
                         break;
                     }
-                    i2++;
                 }
+                i2++;
             }
             Boolean timeCodeOnFile = false;
             if (partMarkWarning)
@@ -1449,7 +1448,7 @@ namespace Multi_converter
                     }
                     fileNameNumber += 1;
                 }
-                catch { }
+                catch { ErrorConversionFiles.Add(fileName); }
             }
         }
 
@@ -1488,7 +1487,7 @@ namespace Multi_converter
         {
             // Callers pass a single object. In object mode the name is rebuilt here from the
             // object, while other modes rely on the fileName set by the caller. An error skips the
-            // object without a log entry.
+            // object and logs its name as not exported.
             foreach (ModelObject modelObj in myArrayList)
             {
                 try
@@ -1496,17 +1495,17 @@ namespace Multi_converter
                     if (this.Dispatcher.Invoke(() => rbPerObject.IsChecked == true))
                     {
                         fileName = modelObj.Identifier.ID.ToString();
-                        if (this.Dispatcher.Invoke(() => chkNamePart.IsChecked == true))
+                        if (modelObj is Part && this.Dispatcher.Invoke(() => chkNamePart.IsChecked == true))
                         {
                             if (fileName != string.Empty) fileName += "_";
                             fileName += ((Part)modelObj).Name;
                         }
-                        if (this.Dispatcher.Invoke(() => chkNameProfil.IsChecked == true))
+                        if (modelObj is Part && this.Dispatcher.Invoke(() => chkNameProfil.IsChecked == true))
                         {
                             if (fileName != string.Empty) fileName += "_";
                             fileName += ((Part)modelObj).Profile.ProfileString;
                         }
-                        if (this.Dispatcher.Invoke(() => chkNumbering.IsChecked == true))
+                        if (modelObj is Part && this.Dispatcher.Invoke(() => chkNumbering.IsChecked == true))
                         {
                             if (fileName != string.Empty) fileName += "_";
                             fileName += Addon.GetSafeString(((Part)modelObj).GetPartMark());
@@ -1518,7 +1517,7 @@ namespace Multi_converter
                     if (LaunchExportsPlugins(modelObj))
                         if (fileFormat != ".ifc" && fileFormat != ".dgn" && fileFormat != ".dwg" && fileFormat != ".dxf") Convert();
                 }
-                catch { }
+                catch { ErrorConversionFiles.Add(fileName); }
             }
         }
 
@@ -1715,6 +1714,7 @@ namespace Multi_converter
                     // click kills IfcConvert processes, which also ends this loop.
                     while (!process.HasExited && process.Responding)
                         Thread.Sleep(100);
+                    process.Close();
                     if (STLFileFormat)
                     {
                         if (File.Exists(outputFolder + tempFile + ".obj"))
@@ -1727,6 +1727,8 @@ namespace Multi_converter
                             else
                                 ErrorConversionFiles.Add(fileName);
                         }
+                        else
+                            ErrorConversionFiles.Add(fileName);
                     }
                     else
                     {
@@ -1805,7 +1807,7 @@ namespace Multi_converter
                 // In these folders every file whose extension differs from fileFormat is deleted.
                 // That includes the intermediate .ifc files and the copied IfcConvert.exe, which
                 // CopyResource writes again on the next run.
-                if (directory.FullName.Contains("STP_files") || directory.FullName.Contains("IGS_files") || directory.FullName.Contains("STL_files") || directory.FullName.Contains("DGN_files") || directory.FullName.Contains("DWG_files") || directory.FullName.Contains("DXF_files") || directory.FullName.Contains("SKP_files"))
+                if (directory.Name.Contains("STP_files") || directory.Name.Contains("IGS_files") || directory.Name.Contains("STL_files") || directory.Name.Contains("DGN_files") || directory.Name.Contains("DWG_files") || directory.Name.Contains("DXF_files") || directory.Name.Contains("SKP_files"))
                 {
                     foreach (FileInfo file in directory.GetFiles())
                     {
@@ -1813,7 +1815,7 @@ namespace Multi_converter
                     }
                 }
                 // OBJ output keeps .mtl files beside the .obj files.
-                if (directory.FullName.Contains("OBJ_files"))
+                if (directory.Name.Contains("OBJ_files"))
                 {
                     foreach (FileInfo file in directory.GetFiles())
                     {
@@ -1821,7 +1823,7 @@ namespace Multi_converter
                     }
                 }
                 // IFC output keeps .log files beside the .ifc files.
-                if (directory.FullName.Contains("IFC_files"))
+                if (directory.Name.Contains("IFC_files"))
                 {
                     foreach (FileInfo file in directory.GetFiles())
                     {
@@ -1914,8 +1916,8 @@ namespace Multi_converter
                 {
                     try
                     {
-                        AssimpContext Asimp = new AssimpContext();
-                        var assimpObject = Asimp.ImportFile(threadfilename, PostProcessSteps.FindInvalidData);
+                        Assimp.Scene assimpObject;
+                        using (AssimpContext Asimp = new AssimpContext()) assimpObject = Asimp.ImportFile(threadfilename, PostProcessSteps.FindInvalidData);
 
                         System.Double.TryParse(threadscale, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var fac);
                         ImportLoading("Geometry conversion", 40);

@@ -14,7 +14,7 @@ namespace Assimp
         FindInvalidData = 0x20000
     }
 
-    public class AssimpContext
+    public class AssimpContext : IDisposable
     {
         private const string Library = "libassimp.so.5";
 
@@ -46,6 +46,11 @@ namespace Assimp
             {
                 aiReleaseImport(nativeScene);
             }
+        }
+
+        /// <summary>Each import releases its native scene itself, so nothing is left to release here.</summary>
+        public void Dispose()
+        {
         }
 
         private static Node ReadNode(IntPtr nativeNode)
