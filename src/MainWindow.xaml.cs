@@ -1044,8 +1044,7 @@ namespace Multi_converter
             Boolean partMarkWarning = false;
             foreach (myAssembly marks in assembliesMarkDictionary.Values)
             {
-                string file = "";
-                file = marks.mark;
+                string file = marks.mark;
                 if (this.Dispatcher.Invoke(() => chkQuantity.IsChecked == true))
                 {
                     if (file != string.Empty) file += "_";
@@ -1265,7 +1264,6 @@ namespace Multi_converter
                             ArrayList.Add(ObjectList.Current);
                         }
                         MS.Select(ArrayList, false);
-                        ModelObject old = null;
                         // Reset on every pass to the phase count, which includes any null entries
                         // that are skipped.
                         this.Dispatcher.Invoke(() => progressBar.Maximum = PhaseCollection.Count);
@@ -1301,12 +1299,12 @@ namespace Multi_converter
                                 STLFileFormat = true;
                                 // STL always goes through Convert. Other formats do so only when
                                 // the plugin did not write the final file itself.
-                                if (LaunchExportsPlugins(old)) Convert();
+                                if (LaunchExportsPlugins(null)) Convert();
                             }
                             else
                             {
                                 STLFileFormat = false;
-                                if (LaunchExportsPlugins(old))
+                                if (LaunchExportsPlugins(null))
                                     if (fileFormat != ".ifc" && fileFormat != ".dgn" && fileFormat != ".dwg" && fileFormat != ".dxf" && fileFormat != ".skp") Convert();
                             }
                         }
@@ -1376,9 +1374,6 @@ namespace Multi_converter
 
             List<List<ModelObject>> listOfLists = Split(orderByXCoordinatesList, number);
 
-            // With a null object, LaunchExportsPlugins skips the assembly type test, so only the
-            // Concrete button can select ExportType 0.
-            ModelObject old = null;
             int fileNameNumber = 1;
 
             this.Dispatcher.Invoke(() => progressBar.Maximum = listOfLists.Count());
@@ -1435,15 +1430,17 @@ namespace Multi_converter
                     {
                         fileName += "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
                     }
+                    // With a null object, LaunchExportsPlugins skips the assembly type test, so
+                    // only the Concrete button can select ExportType 0.
                     if (fileFormat == ".stl")
                     {
                         STLFileFormat = true;
-                        if (LaunchExportsPlugins(old)) Convert();
+                        if (LaunchExportsPlugins(null)) Convert();
                     }
                     else
                     {
                         STLFileFormat = false;
-                        if (LaunchExportsPlugins(old))
+                        if (LaunchExportsPlugins(null))
                             if (fileFormat != ".ifc" && fileFormat != ".dgn" && fileFormat != ".dwg" && fileFormat != ".dxf" && fileFormat != ".skp") Convert();
                     }
                     fileNameNumber += 1;
@@ -1899,7 +1896,7 @@ namespace Multi_converter
             // Values the worker thread needs are copied to fields before it starts.
             threadscale = ScaleInput.Text;
             int tmp;
-            var scale_int = int.TryParse(threadscale, out tmp);
+            int.TryParse(threadscale, out tmp);
             bool dispatch_engine = false;
             if (tmp > 1)
             {
@@ -1910,7 +1907,6 @@ namespace Multi_converter
             if (dispatch_engine)
             {
                 threadfilename = ImportFileName.Text;
-                var file_extention = System.IO.Path.GetExtension(threadfilename);
                 threadwindow = this;
                 var thread = new Thread(() =>
                 {
@@ -1928,7 +1924,6 @@ namespace Multi_converter
                         Addon.ProcessNodes(assimpObject.RootNode, Assimp.Matrix4x4.Identity, ref mesh, assimpObject.Meshes);
 
                         Tekla.Structures.Geometry3d.FacetedBrep myBrep = new Tekla.Structures.Geometry3d.FacetedBrep(mesh.Vertices.ToArray(), mesh.Wires.ToArray(), mesh.innerWires);
-                        var nbface = myBrep.Faces.Count;
                         ShapeItem myShape = new ShapeItem();
                         myShape.Name = Path.GetFileNameWithoutExtension(threadfilename);
                         myShape.ShapeFacetedBrep = myBrep;

@@ -44,11 +44,5 @@ namespace Tekla.Structures.Geometry3d
         public ReadOnlyCollection<Vector> Vertices { get; }
         public ReadOnlyCollection<int[]> OuterWires { get; }
         public IDictionary<int, int[][]> InnerWires { get; }
-
-        /// <summary>One face per outer wire.</summary>
-        public ReadOnlyCollection<int[]> Faces
-        {
-            get { return OuterWires; }
-        }
     }
 }

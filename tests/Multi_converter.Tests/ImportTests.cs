@@ -45,7 +45,7 @@ namespace Multi_converter.Tests
                 "o first\nv 0 0 0\nv 1000 0 0\nv 0 2000 0\nf 1 2 3\n" +
                 "o second\nv 0 0 3000\nv 1000 0 3000\nv 1000 1000 3000\nv 0 1000 3000\nf 4 5 6 7\n", 1000);
 
-            Assert.Equal(2, brep.Faces.Count);
+            Assert.Equal(2, brep.OuterWires.Count);
             Assert.Equal(7, brep.Vertices.Count);
             Assert.Contains(brep.Vertices, v => Coordinates(v).SequenceEqual(new double[] { 0, 2, 0 }));
             Assert.All(brep.OuterWires[0], i => Assert.Equal(0, brep.Vertices[i].Z, 6));
@@ -91,7 +91,7 @@ namespace Multi_converter.Tests
   <scene><instance_visual_scene url=""#scene""/></scene>
 </COLLADA>", 1000);
 
-            Assert.Single(brep.Faces);
+            Assert.Single(brep.OuterWires);
             Assert.Equal(new[] { new double[] { 0, 1, 0 }, new double[] { 0, 1, 1 }, new double[] { -1, 1, 0 } },
                 brep.OuterWires[0].Select(i => Coordinates(brep.Vertices[i])).ToArray());
         }
