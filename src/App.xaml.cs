@@ -28,7 +28,7 @@ namespace Multi_converter
                 // The mutex is kept in a static field so it stays alive for the process lifetime
                 // and keeps later launches out. A launch that lost the race to create it does not
                 // own it and reports a second instance.
-                usingMyMutex = new System.Threading.Mutex(true, "Multi_converter", out bool createdNew);
+                instanceMutex = new System.Threading.Mutex(true, "Multi_converter", out bool createdNew);
                 return createdNew;
             }
             return false;
@@ -88,6 +88,6 @@ namespace Multi_converter
         /// <summary>
         /// Variable permettant de vérifié qu'une instance est déjà en cours d'execution ou non
         /// </summary>
-        private static System.Threading.Mutex usingMyMutex;
+        private static System.Threading.Mutex instanceMutex;
     }
 }

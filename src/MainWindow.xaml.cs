@@ -178,9 +178,9 @@ namespace Multi_converter
       {
         "ifc", "stp", "igs", "obj", "stl", "dgn", "skp", "dwg", "dxf"
       };
-            ComboBox ok = sender as ComboBox;
-            ok.ItemsSource = extensionsList;
-            ok.SelectedIndex = 0;
+            ComboBox comboBox = sender as ComboBox;
+            comboBox.ItemsSource = extensionsList;
+            comboBox.SelectedIndex = 0;
         }
 
         //extention changed : let's update context
@@ -230,9 +230,9 @@ namespace Multi_converter
                 // what remains.
                 btConvert.IsEnabled = false;
             }
-            ComboBox ok = sender as ComboBox;
-            ok.ItemsSource = propertyfilesatdirs;
-            if (propertyfilesatdirs.FindIndex(item => item == "standard") == -1) ok.SelectedItem = propertyfilesatdirs[0]; else ok.SelectedItem = "standard";
+            ComboBox comboBox = sender as ComboBox;
+            comboBox.ItemsSource = propertyfilesatdirs;
+            if (propertyfilesatdirs.FindIndex(item => item == "standard") == -1) comboBox.SelectedItem = propertyfilesatdirs[0]; else comboBox.SelectedItem = "standard";
         }
         /// <summary>
         /// For STEP the box lists view names instead of settings files. LaunchExportsPlugins sends
@@ -240,13 +240,13 @@ namespace Multi_converter
         /// </summary>
         private void cmbExportSettings_STP_Loaded(object sender, RoutedEventArgs e)
         {
-            ComboBox ok = sender as ComboBox;
-            List<string> propertyfilesatdirs = new List<string>
+            ComboBox comboBox = sender as ComboBox;
+            List<string> stepViews = new List<string>
       {
         "Coordination view 2.0", "Surface geometry", "Steel fabrication view", "Coordination view 1.0"
       };
-            ok.ItemsSource = propertyfilesatdirs;
-            ok.SelectedItem = "Steel fabrication view";
+            comboBox.ItemsSource = stepViews;
+            comboBox.SelectedItem = "Steel fabrication view";
         }
 
         //in timing... let's update context
@@ -923,7 +923,7 @@ namespace Multi_converter
             // Dry run of the naming in LaunchPartExport to find files that already exist. It must
             // build names the same way, or the overwrite warning misses them. It stops at the
             // first existing file.
-            Boolean partMarkWarning = false;
+            Boolean existingFileWarning = false;
             foreach (myPart marks in partsDictionary.Values)
             {
                 string file = marks.mark;
@@ -945,12 +945,12 @@ namespace Multi_converter
                 file = Tools.TransformName(file);
                 if (File.Exists(outputFolder + @"\" + file + fileFormat))
                 {
-                    partMarkWarning = true;
+                    existingFileWarning = true;
                     break;
                 }
             }
             Boolean timeCodeOnFile = false;
-            if (partMarkWarning)
+            if (existingFileWarning)
             {
                 // Answering No keeps the export running but appends a 14-digit local time stamp
                 // (yyyyMMddHHmmss) to every file name of this run.
@@ -1041,7 +1041,7 @@ namespace Multi_converter
                 }
             }
             this.Dispatcher.Invoke(() => progressBar.Maximum = assembliesMarkDictionary.Count());
-            Boolean partMarkWarning = false;
+            Boolean existingFileWarning = false;
             foreach (myAssembly marks in assembliesMarkDictionary.Values)
             {
                 string file = marks.mark;
@@ -1065,12 +1065,12 @@ namespace Multi_converter
                 file = Tools.TransformName(file);
                 if (File.Exists(outputFolder + @"\" + file + fileFormat))
                 {
-                    partMarkWarning = true;
+                    existingFileWarning = true;
                     break;
                 }
             }
             Boolean timeCodeOnFile = false;
-            if (partMarkWarning)
+            if (existingFileWarning)
             {
                 if (System.Windows.MessageBox.Show(Tools.Localization.GetText("MultiConverter.albl_OverwriteExistingFiles"), Tools.Localization.GetText("MultiConverter.albl_Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                 {
@@ -1133,7 +1133,7 @@ namespace Multi_converter
                 else listModelObject.Add(p);
             }
             this.Dispatcher.Invoke(() => progressBar.Maximum = listModelObject.Count());
-            Boolean partMarkWarning = false;
+            Boolean existingFileWarning = false;
             foreach (ModelObject p in listModelObject)
             {
                 // Names start with the object ID, so files in this mode do not collide with one
@@ -1157,12 +1157,12 @@ namespace Multi_converter
                 file = Tools.TransformName(file);
                 if (File.Exists(outputFolder + @"\" + file + fileFormat))
                 {
-                    partMarkWarning = true;
+                    existingFileWarning = true;
                     break;
                 }
             }
             Boolean timeCodeOnFile = false;
-            if (partMarkWarning)
+            if (existingFileWarning)
             {
                 if (System.Windows.MessageBox.Show(Tools.Localization.GetText("MultiConverter.albl_OverwriteExistingFiles"), Tools.Localization.GetText("MultiConverter.albl_Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                 {
@@ -1195,7 +1195,7 @@ namespace Multi_converter
             PhaseCollection PhaseCollection = myModel.GetPhases();
             if (myModel.GetConnectionStatus())
             {
-                Boolean partMarkWarning = false;
+                Boolean existingFileWarning = false;
                 foreach (Phase p in PhaseCollection)
                 {
                     if (p != null)
@@ -1234,7 +1234,7 @@ namespace Multi_converter
                             file = Tools.TransformName(file);
                             if (File.Exists(outputFolder + @"\" + file + fileFormat))
                             {
-                                partMarkWarning = true;
+                                existingFileWarning = true;
                                 // The name depends only on the phase, so one existing file ends
                                 // the scan of that phase. The outer loop goes on with the next
                                 // phase.
@@ -1244,7 +1244,7 @@ namespace Multi_converter
                     }
                 }
                 Boolean timeCodeOnFile = false;
-                if (partMarkWarning)
+                if (existingFileWarning)
                 {
                     if (System.Windows.MessageBox.Show(Tools.Localization.GetText("MultiConverter.albl_OverwriteExistingFiles"), Tools.Localization.GetText("MultiConverter.albl_Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                     {
@@ -1322,30 +1322,30 @@ namespace Multi_converter
         {
             NumericConstantFilterExpression PhaseID = new NumericConstantFilterExpression(p.PhaseNumber);
             NumericConstantFilterExpression partType = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.PART);
-            NumericConstantFilterExpression objectType1 = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.BOLT);
-            NumericConstantFilterExpression objectType2 = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.REBAR);
-            NumericConstantFilterExpression objectType4 = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.WELD);
+            NumericConstantFilterExpression boltType = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.BOLT);
+            NumericConstantFilterExpression rebarType = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.REBAR);
+            NumericConstantFilterExpression weldType = new NumericConstantFilterExpression(TeklaStructuresDatabaseTypeEnum.WELD);
 
-            BinaryFilterExpression binFilter1 = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Phase(), NumericOperatorType.IS_EQUAL, PhaseID);
-            BinaryFilterExpression binFilter2 = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, partType);
-            BinaryFilterExpression binFilter3 = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, objectType1);
-            BinaryFilterExpression binFilter4 = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, objectType2);
-            BinaryFilterExpression binFilter6 = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, objectType4);
+            BinaryFilterExpression phaseFilter = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Phase(), NumericOperatorType.IS_EQUAL, PhaseID);
+            BinaryFilterExpression partFilter = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, partType);
+            BinaryFilterExpression boltFilter = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, boltType);
+            BinaryFilterExpression rebarFilter = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, rebarType);
+            BinaryFilterExpression weldFilter = new BinaryFilterExpression(new Tekla.Structures.Filtering.Categories.ObjectFilterExpressions.Type(), NumericOperatorType.IS_EQUAL, weldType);
 
             BinaryFilterExpressionCollection genCol = new BinaryFilterExpressionCollection();
 
             if (this.Dispatcher.Invoke(() => chkBolts.IsChecked == true))
-                genCol.Add(new BinaryFilterExpressionItem(binFilter3, BinaryFilterOperatorType.BOOLEAN_OR));
+                genCol.Add(new BinaryFilterExpressionItem(boltFilter, BinaryFilterOperatorType.BOOLEAN_OR));
             if (this.Dispatcher.Invoke(() => chkWelds.IsChecked == true))
-                genCol.Add(new BinaryFilterExpressionItem(binFilter6, BinaryFilterOperatorType.BOOLEAN_OR));
+                genCol.Add(new BinaryFilterExpressionItem(weldFilter, BinaryFilterOperatorType.BOOLEAN_OR));
 
-            genCol.Add(new BinaryFilterExpressionItem(binFilter2, BinaryFilterOperatorType.BOOLEAN_OR));
+            genCol.Add(new BinaryFilterExpressionItem(partFilter, BinaryFilterOperatorType.BOOLEAN_OR));
             // The last item carries no operator, so it must stay at the end of the collection.
-            genCol.Add(new BinaryFilterExpressionItem(binFilter4));
+            genCol.Add(new BinaryFilterExpressionItem(rebarFilter));
 
 
             BinaryFilterExpressionCollection lastCol = new BinaryFilterExpressionCollection();
-            lastCol.Add(new BinaryFilterExpressionItem(binFilter1, BinaryFilterOperatorType.BOOLEAN_AND));
+            lastCol.Add(new BinaryFilterExpressionItem(phaseFilter, BinaryFilterOperatorType.BOOLEAN_AND));
             lastCol.Add(new BinaryFilterExpressionItem(genCol));
 
             return lastCol;
@@ -1378,8 +1378,8 @@ namespace Multi_converter
 
             this.Dispatcher.Invoke(() => progressBar.Maximum = listOfLists.Count());
 
-            Boolean partMarkWarning = false;
-            int i2 = 1;
+            Boolean existingFileWarning = false;
+            int fileNumber = 1;
             foreach (List<ModelObject> myList in listOfLists)
             {
                 foreach (ModelObject p in myList)
@@ -1390,18 +1390,18 @@ namespace Multi_converter
                         file += selectionName;
                     }
                     if (file != string.Empty) file += "_";
-                    file += modelName + "_" + i2;
+                    file += modelName + "_" + fileNumber;
                     file = Tools.TransformName(file);
                     if (File.Exists(outputFolder + @"\" + file + fileFormat))
                     {
-                        partMarkWarning = true;
+                        existingFileWarning = true;
                         break;
                     }
                 }
-                i2++;
+                fileNumber++;
             }
             Boolean timeCodeOnFile = false;
-            if (partMarkWarning)
+            if (existingFileWarning)
             {
                 if (System.Windows.MessageBox.Show(Tools.Localization.GetText("MultiConverter.albl_OverwriteExistingFiles"), Tools.Localization.GetText("MultiConverter.albl_Warning"), MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                 {
@@ -1628,19 +1628,19 @@ namespace Multi_converter
                 ifcComponent.SetAttribute("OutputFile", shortPath + fileName);
                 ifcComponent.SetAttribute("Format", 0);
 
-                bool checkForSteel = false;
-                // checkForSteel becomes true for in-situ and precast assemblies. In part and
+                bool isConcreteAssembly = false;
+                // isConcreteAssembly becomes true for in-situ and precast assemblies. In part and
                 // object modes myObject is never an Assembly, so it stays false there.
                 if (myObject is Assembly)
                 {
                     Assembly ass = myObject as Assembly;
-                    if (ass.GetAssemblyType() == Assembly.AssemblyTypeEnum.IN_SITU_ASSEMBLY || ass.GetAssemblyType() == Assembly.AssemblyTypeEnum.PRECAST_ASSEMBLY) checkForSteel = true;
+                    if (ass.GetAssemblyType() == Assembly.AssemblyTypeEnum.IN_SITU_ASSEMBLY || ass.GetAssemblyType() == Assembly.AssemblyTypeEnum.PRECAST_ASSEMBLY) isConcreteAssembly = true;
                 }
                 // ExportType 0 applies in two cases. In part, object and assembly modes it applies
                 // to reinforcement and to in-situ or precast assemblies. In selection mode it
                 // applies to the whole selection when Concrete is checked. In phase and selection
                 // modes the object passed in is null, so only the Concrete test can apply.
-                if (((this.Dispatcher.Invoke(() => rbPerObject.IsChecked == true) || this.Dispatcher.Invoke(() => rbPerAssembly.IsChecked == true) || this.Dispatcher.Invoke(() => rbPerPart.IsChecked == true)) && (myObject is Reinforcement || checkForSteel)) || (this.Dispatcher.Invoke(() => rbConcrete.IsChecked == true) && this.Dispatcher.Invoke(() => rbForAll.IsChecked == true)))
+                if (((this.Dispatcher.Invoke(() => rbPerObject.IsChecked == true) || this.Dispatcher.Invoke(() => rbPerAssembly.IsChecked == true) || this.Dispatcher.Invoke(() => rbPerPart.IsChecked == true)) && (myObject is Reinforcement || isConcreteAssembly)) || (this.Dispatcher.Invoke(() => rbConcrete.IsChecked == true) && this.Dispatcher.Invoke(() => rbForAll.IsChecked == true)))
                 {
                     ifcComponent.SetAttribute("ExportType", 0);
                 }
@@ -1779,17 +1779,17 @@ namespace Multi_converter
         /// </summary>
         private Model3D Display3d(string model)
         {
-            Model3D device = null;
+            Model3D loadedModel = null;
             try
             {
                 ModelImporter import = new ModelImporter();
-                device = import.Load(model);
+                loadedModel = import.Load(model);
             }
             catch (Exception e)
             {
                 System.Windows.Forms.MessageBox.Show("Exception Error : " + e.StackTrace);
             }
-            return device;
+            return loadedModel;
         }
         #endregion
         /// <summary>
@@ -1880,9 +1880,9 @@ namespace Multi_converter
 
             // The dialog starts from the file name already typed. The first filter entry combines
             // all listed 3D formats.
-            OpenFileDialog Loadfileanme = new OpenFileDialog { Filter = "All 3D models format|*.3d;*.3ds;*.3mf;*.ac;*.ac3d;*.acc;*.amj;*.ase;*.ask;*.b3d;*.blend;*.bvh;*.cms;*.cob;*.dae;*.enff;*.fbx;*.gltf;*.hmb;*.ifc;*.irr;*.irrmesh;*.lwo;*.lws;*.lxo;*.md2;*.md3;*.md5;*.mdc;*.mdl;*.mesh;*.mot;*.ms3d;*.ndo;*.nff;*.obj;*.off;*.ogex;*.ply;*.pmx;*.prj;*.q3o;*.q3s;*.raw;*.scn;*.sib;*.smd;*.stl;*.ter;*.uc;*.vta;*.x;*.x3d;*.xgl;*.zgl|Filmbox (*.fbx)|*.fbx|Wavefront (*.obj)|*.obj|Collada (*.dae)|*.dae|Blender (*.blend)|*.blend|lwo (*.lwo)|*.lwo", FileName = ImportFileName.Text };
-            if (Loadfileanme.ShowDialog() == true)
-                ImportFileName.Text = Loadfileanme.FileName;
+            OpenFileDialog openFileDialog = new OpenFileDialog { Filter = "All 3D models format|*.3d;*.3ds;*.3mf;*.ac;*.ac3d;*.acc;*.amj;*.ase;*.ask;*.b3d;*.blend;*.bvh;*.cms;*.cob;*.dae;*.enff;*.fbx;*.gltf;*.hmb;*.ifc;*.irr;*.irrmesh;*.lwo;*.lws;*.lxo;*.md2;*.md3;*.md5;*.mdc;*.mdl;*.mesh;*.mot;*.ms3d;*.ndo;*.nff;*.obj;*.off;*.ogex;*.ply;*.pmx;*.prj;*.q3o;*.q3s;*.raw;*.scn;*.sib;*.smd;*.stl;*.ter;*.uc;*.vta;*.x;*.x3d;*.xgl;*.zgl|Filmbox (*.fbx)|*.fbx|Wavefront (*.obj)|*.obj|Collada (*.dae)|*.dae|Blender (*.blend)|*.blend|lwo (*.lwo)|*.lwo", FileName = ImportFileName.Text };
+            if (openFileDialog.ShowDialog() == true)
+                ImportFileName.Text = openFileDialog.FileName;
         }
 
         /// <summary>
@@ -1895,16 +1895,16 @@ namespace Multi_converter
         {
             // Values the worker thread needs are copied to fields before it starts.
             threadscale = ScaleInput.Text;
-            int tmp;
-            int.TryParse(threadscale, out tmp);
-            bool dispatch_engine = false;
-            if (tmp > 1)
+            int integerScale;
+            int.TryParse(threadscale, out integerScale);
+            bool startImport = false;
+            if (integerScale > 1)
             {
                 MessageBoxResult result = System.Windows.MessageBox.Show(Tools.Localization.GetText("MultiConverter.albl_ScaleTooBig"), Tools.Localization.GetText("MultiConverter.albl_Warning"), MessageBoxButton.OKCancel);
-                if (result == MessageBoxResult.OK) dispatch_engine = true;
+                if (result == MessageBoxResult.OK) startImport = true;
             }
-            else dispatch_engine = true;
-            if (dispatch_engine)
+            else startImport = true;
+            if (startImport)
             {
                 threadfilename = ImportFileName.Text;
                 threadwindow = this;
@@ -1913,7 +1913,7 @@ namespace Multi_converter
                     try
                     {
                         Assimp.Scene assimpObject;
-                        using (AssimpContext Asimp = new AssimpContext()) assimpObject = Asimp.ImportFile(threadfilename, PostProcessSteps.FindInvalidData);
+                        using (AssimpContext assimpContext = new AssimpContext()) assimpObject = assimpContext.ImportFile(threadfilename, PostProcessSteps.FindInvalidData);
 
                         System.Double.TryParse(threadscale, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var fac);
                         ImportLoading("Geometry conversion", 40);

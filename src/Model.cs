@@ -34,8 +34,8 @@ namespace Multi_converter
                     Mesh Mesh = Meshes[MeshId];
                     foreach (Vector3D V in Mesh.Vertices)
                     {
-                        Vector3D TransformedVertices = Transform * V;
-                        Vertices.Add(new Tekla.Structures.Geometry3d.Vector(TransformedVertices.X * Scale, TransformedVertices.Y * Scale, TransformedVertices.Z * Scale));
+                        Vector3D TransformedVertex = Transform * V;
+                        Vertices.Add(new Tekla.Structures.Geometry3d.Vector(TransformedVertex.X * Scale, TransformedVertex.Y * Scale, TransformedVertex.Z * Scale));
 
                     }
                     foreach (Face Face in Mesh.Faces)

@@ -41,7 +41,7 @@ namespace Multi_converter
                 if (_localization == null)
                 {
                     // Défini la langue en fonction de la langue utilisée dans Tekla
-                    string MaquetteName = string.Empty;
+                    string xsdir = string.Empty;
                     // Overwrites the shared language field with the host's language name before it
                     // is mapped to a three-letter code.
                     TeklaStructuresSettings.GetAdvancedOption("XS_LANGUAGE", ref language);
@@ -101,13 +101,13 @@ namespace Multi_converter
                     }
 
                     // On charge les fichiers .ail
-                    TeklaStructuresSettings.GetAdvancedOption("XS_DIR", ref MaquetteName);
+                    TeklaStructuresSettings.GetAdvancedOption("XS_DIR", ref xsdir);
 
                     // Paths are relative to the host's installation folder read from XS_DIR; if
                     // that option is empty they resolve against the current directory.
-                    string PathPlugin = System.IO.Path.Combine(MaquetteName, @"Environments\common\extensions\MultiConverter\MultiConverter.ail");
-                    string PathPluginDot = System.IO.Path.Combine(MaquetteName, @"messages\DotAppsStrings\DotNetDialogStrings.ail");
-                    string PathDefinition = System.IO.Path.Combine(MaquetteName, @"Environments\common\extensions\MultiConverter\MultiConverter_ComponentCatalogDefinitions.ail");
+                    string PathPlugin = System.IO.Path.Combine(xsdir, @"Environments\common\extensions\MultiConverter\MultiConverter.ail");
+                    string PathPluginDot = System.IO.Path.Combine(xsdir, @"messages\DotAppsStrings\DotNetDialogStrings.ail");
+                    string PathDefinition = System.IO.Path.Combine(xsdir, @"Environments\common\extensions\MultiConverter\MultiConverter_ComponentCatalogDefinitions.ail");
 
                     // The three files are loaded in this order before the language is set; if a
                     // key appears in more than one file, which text wins depends on Localization.
